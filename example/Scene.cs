@@ -81,12 +81,12 @@ public class Scene
             Step(keys);
     }
 
-    // Physics reports a contact: each object hears of the other's collider
+    // Physics reports a contact: each object hears of the other's collider, the one hit first
     public void Hit(string first, string second, float speed)
     {
         GameObject a = GameObject.Find(first), b = GameObject.Find(second);
         Vector3 velocity = new Vector3(speed, 0f, 0f);
-        a.SendMessage("OnCollisionEnter", new Collision { collider = b.GetComponent<Collider>(), relativeVelocity = velocity });
         b.SendMessage("OnCollisionEnter", new Collision { collider = a.GetComponent<Collider>(), relativeVelocity = velocity });
+        a.SendMessage("OnCollisionEnter", new Collision { collider = b.GetComponent<Collider>(), relativeVelocity = velocity });
     }
 }

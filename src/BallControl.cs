@@ -24,4 +24,10 @@ public class BallControl : MonoBehaviour
         // constrained it.
         rb.constraints = RigidbodyConstraints.None;
     }
+
+    // Tell the game the ball has hit something
+    private void OnCollisionEnter(Collision collision)
+    {
+        BallBounced.Invoke();
+    }
 }

@@ -51,6 +51,7 @@ public class GameController : MonoBehaviour
             // Listeners accumulate: every earlier ball stays subscribed, and one board hit fires
             // them all.
             Hammer.GetComponent<HammerControl>().OnBoardHit.AddListener(bc.Fire);               // fire when the hammer hits the board
+            bc.BallBounced.AddListener(DoBounce);                                               // bounce when the ball hits something
         } else
         {
             Debug.LogError("Throwable does not have a ball controller");

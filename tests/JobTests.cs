@@ -124,6 +124,27 @@ public class JobTests
     }
 
     [Fact]
+    public void BounceStartsANewRoundPostBounceTimeLaterOncePowerIsLow()
+    {
+        scene.Run(0.1f);
+        scene.Hit("Ball(Clone)", "Target", 3f);
+        Assert.Equal(new[] { GameState.WAITING }, states);
+
+        Fire();
+        GameObject firstBall = GameObject.Find("Ball(Clone)");
+        scene.Hit("Ball(Clone)", "Target", 3f);
+        Assert.Equal(GameState.BOUNCED, State);
+        scene.Run(1.9f);
+        Assert.Equal(GameState.BOUNCED, State);
+        scene.Run(0.5f, KeyCode.E);
+        Assert.Equal(GameState.BOUNCED, State);
+
+        scene.Run(0.1f);
+        Assert.Equal(GameState.WAITING, State);
+        Assert.NotSame(firstBall, GameObject.Find("Ball(Clone)"));
+    }
+
+    [Fact]
     public void KeyAndBackEndBothClick()
     {
         int clicks = 0;
