@@ -8,7 +8,6 @@ public class Scene
 {
     public Player player;
     public HammerControl hammer;
-    public GameObject ball;                                 // the prefab; only its copies run
     public GameController gameController;
     public bool quit;                                       // Application.quitting ends the player
 
@@ -39,7 +38,7 @@ public class Scene
         AudioSource audioSource = target.AddComponent<AudioSource>();
         target.AddComponent<Target>().audioSource = audioSource;
 
-        ball = new GameObject("Ball");
+        GameObject ball = new GameObject("Ball");               // the prefab; only its copies run
         ball.AddComponent<Collider>();
         ball.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeAll;
         ball.AddComponent<BallControl>();
