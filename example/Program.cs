@@ -2,6 +2,7 @@
 // Standard input holds a command a line: "<seconds> [key ...]", "hit <object> <object> <speed>"
 // or "send <object> <method> [text]".
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -16,9 +17,9 @@ while (!scene.quit && (line = Console.ReadLine()) != null)
     if (words.Length == 0)
         continue;
     if (words[0] == "hit")
-        scene.Hit(words[1], words[2], float.Parse(words[3]));
+        scene.Hit(words[1], words[2], float.Parse(words[3], CultureInfo.InvariantCulture));
     else if (words[0] == "send")
         GameObject.Find(words[1]).SendMessage(words[2], words.Length > 3 ? words[3] : null);
     else
-        scene.Run(float.Parse(words[0]), words.Skip(1).Select(Enum.Parse<KeyCode>).ToArray());
+        scene.Run(float.Parse(words[0], CultureInfo.InvariantCulture), words.Skip(1).Select(Enum.Parse<KeyCode>).ToArray());
 }

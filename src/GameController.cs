@@ -48,8 +48,8 @@ public class GameController : MonoBehaviour
 
         if (bc != null)
         {
-            // Listeners accumulate: every earlier ball stays subscribed, and one board hit fires
-            // them all.
+            // Only the newest ball listens, so a board hit fires it alone.
+            Hammer.GetComponent<HammerControl>().OnBoardHit.RemoveAllListeners();
             Hammer.GetComponent<HammerControl>().OnBoardHit.AddListener(bc.Fire);               // fire when the hammer hits the board
             bc.BallBounced.AddListener(DoBounce);                                               // bounce when the ball hits something
         } else

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -53,9 +54,8 @@ public class Player : MonoBehaviour
 
     public void OnJavaEmgPowerReceived(string powerString)
     {
-        // Parsing uses the current culture, so a comma-decimal locale may reject or misread the
-        // "0.0" release value.
-        if (float.TryParse(powerString, out float power))
+        // Power strings use a dot, so they parse the same whatever the device's locale.
+        if (float.TryParse(powerString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float power))
         {
             // Power is capped at 1.0 with no lower bound; negative values pass through unchanged.
             power = System.Math.Min(1.0f, power);   // else the hammer gets stuck

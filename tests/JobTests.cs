@@ -1,6 +1,7 @@
 // One test a job, through the scene as the example program joins it.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -59,7 +60,11 @@ public class JobTests
         List<float> powers = new List<float>();
         scene.player.OnEmgPowerReceived.AddListener(powers.Add);
         scene.player.OnJavaEmgPowerReceived("5");
-        Assert.Equal(new[] { 1.0f }, powers);
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");      // a comma-decimal locale
+        scene.player.OnJavaEmgPowerReceived("0.8");
+        CultureInfo.CurrentCulture = culture;
+        Assert.Equal(new[] { 1.0f, 0.8f }, powers);
     }
 
     [Fact]

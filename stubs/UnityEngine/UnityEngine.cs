@@ -221,6 +221,7 @@ namespace UnityEngine.Events
         private UnityAction calls;
 
         public void AddListener(UnityAction call) => calls += call;
+        public void RemoveAllListeners() => calls = null;
         public void Invoke() => calls?.Invoke();
     }
 
