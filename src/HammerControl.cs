@@ -19,8 +19,8 @@ public class HammerControl : MonoBehaviour
     {
         gameState = newState;
         // Only the first renderer found in the children is recolored.
-        Renderer my_renderer = (Renderer)GetComponentInChildren<Renderer>();        // assumes one child of interest
-        MeshRenderer my_meshrenderer = (MeshRenderer)GetComponentInChildren<MeshRenderer>();        // assumes one child of interest
+        Renderer my_renderer = GetComponentInChildren<Renderer>();        // assumes one child of interest
+        MeshRenderer my_meshrenderer = GetComponentInChildren<MeshRenderer>();        // assumes one child of interest
 
         switch (newState)
         {
